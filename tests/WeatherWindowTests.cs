@@ -23,6 +23,10 @@ namespace yrWeather.Tests
 		static readonly string _pluginPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "yrWeather.dll");
 		static readonly string _osloUrl = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "yr", "Oslo") + "/").AbsoluteUri;
 		const string _naPeriod = @"???|???|???|weather\128x128\na.png|???";
+		/// <summary>
+		/// A period that the feed did not send for the day shown.
+		/// </summary>
+		const string _noDataPeriod = @"???|???|???|weather\128x128\na.png|Unknown weather";
 		readonly TextWriter _stdout = Console.Out;
 		readonly StringWriter _console = new StringWriter();
 
@@ -91,8 +95,8 @@ namespace yrWeather.Tests
 			Assert.Equal(3231, GUIWindowManager.ActiveWindow);
 			Assert.Equal("Next day|Monday|14 December|Location: Oslo", string.Join("|", screen[2], screen[3], screen[4], screen[5]));
 			// The feed starts the first day at PM, so Night and AM have no data.
-			Assert.Equal(@"???|???|???|weather\128x128\na.png|Unknown weather", Period(screen, 10));
-			Assert.Equal(@"???|???|???|weather\128x128\na.png|Unknown weather", Period(screen, 20));
+			Assert.Equal(_noDataPeriod, Period(screen, 10));
+			Assert.Equal(_noDataPeriod, Period(screen, 20));
 			Assert.Equal(@"-2|3.4 m/s from South-southwest|0 mm|weather\128x128\26.png|Cloudy", Period(screen, 30));
 			Assert.Equal(@"-5|1.2 m/s from North|0 mm|weather\128x128\33.png|Fog", Period(screen, 40));
 		}
@@ -113,10 +117,11 @@ namespace yrWeather.Tests
 			Host.Command("click 2");
 			screen = Screen();
 			Assert.Equal("Wednesday", screen[3]);
-			Assert.Equal(@"???|???|???|weather\128x128\na.png|Unknown weather", Period(screen, 40));
+			Assert.Equal(_noDataPeriod, Period(screen, 40));
 
 			Host.Command("click 2");
-			Assert.Equal("Monday|14 December", Screen()[3] + "|" + Screen()[4]);
+			screen = Screen();
+			Assert.Equal("Monday|14 December", screen[3] + "|" + screen[4]);
 		}
 
 		[Fact]
