@@ -314,7 +314,7 @@ namespace yrWeather
 				image.SetFileName(_forecastEachDay[_actualDay].Evening.dataExists ? 
 					ParseWeatherIcon(_forecastEachDay[_actualDay].Evening.type, true) : _naIcon);		
 				GUIControl.SetControlLabel(GetID, (int)Controls.CONTROL_LBLEVENINGTYPEWEATHER,
-					ParseWeatherString(_forecastEachDay[_actualDay].Evening.type, false));		
+					ParseWeatherString(_forecastEachDay[_actualDay].Evening.type, true));		
 			}
 			else
 			{
