@@ -443,7 +443,7 @@ namespace yrWeather
 					// Any missing element or attribute below throws a NullReferenceException. The
 					// catch turns that into a false return.
 					XmlNode location = weatherdata.SelectSingleNode("location");
-					XmlElement name  = (XmlElement)location.SelectSingleNode("name");
+					XmlNode name = location.SelectSingleNode("name");
 					_location = name.InnerText;
 
 					XmlNode forecast = weatherdata.SelectSingleNode("forecast");
@@ -461,9 +461,7 @@ namespace yrWeather
 					int day = 0;
 					foreach (XmlNode time in tabular.ChildNodes)
 					{
-						string dateString = (((XmlAttribute)time.Attributes.GetNamedItem("from")).Value);
-						dateString.Replace('T', ' ');
-						DateTime actualDate = DateTime.Parse(dateString);
+						DateTime actualDate = DateTime.Parse(time.Attributes.GetNamedItem("from").Value);
 
 						// A new Forecast starts whenever the day of month changes. The finished
 						// one is added only when a later day appears. If the feed begins on the
