@@ -372,10 +372,9 @@ namespace yrWeather
 				// ever parsed.
 				string weatherFile = Config.GetFile(Config.Dir.Config, @"curYrWeather.xml");
 				
-				bool downloaded = false;
 				bool parsedOK = false;
 
-				downloaded = Download(weatherFile);
+				bool downloaded = Download(weatherFile);
 				// Parsing is skipped when the download fails, so an older file on disk is never
 				// read as current data.
 				if (downloaded)
