@@ -260,7 +260,7 @@ namespace yrWeather
 					+ LocalizeWindDirection(_forecastEachDay[_actualDay].Night.windDir) : _naString);
 				GUIControl.SetControlLabel(GetID, (int)Controls.CONTROL_LBLNIGHTPRECIPTATION,
 					_forecastEachDay[_actualDay].Night.dataExists ? _forecastEachDay[_actualDay].Night.precipitation 
-					+ " mm" : _naString);		
+					+ " " + _milimeterString : _naString);		
 				GUIImage image;
 				image = (GUIImage)GetControl((int)Controls.CONTROL_IMGNIGHTCURRENTWEATHERICON);
 				image.SetFileName(_forecastEachDay[_actualDay].Night.dataExists ? 
@@ -277,7 +277,7 @@ namespace yrWeather
 					+ LocalizeWindDirection(_forecastEachDay[_actualDay].AM.windDir) : _naString);
 				GUIControl.SetControlLabel(GetID, (int)Controls.CONTROL_LBLAMPRECIPTATION,
 					_forecastEachDay[_actualDay].AM.dataExists ? _forecastEachDay[_actualDay].AM.precipitation 
-					+ " mm" : _naString);		
+					+ " " + _milimeterString : _naString);		
 				image = (GUIImage)GetControl((int)Controls.CONTROL_IMGAMCURRENTWEATHERICON);
 				image.SetFileName(_forecastEachDay[_actualDay].AM.dataExists ? 
 					ParseWeatherIcon(_forecastEachDay[_actualDay].AM.type, false) : _naIcon);		
@@ -293,7 +293,7 @@ namespace yrWeather
 					+ LocalizeWindDirection(_forecastEachDay[_actualDay].PM.windDir) : _naString);
 				GUIControl.SetControlLabel(GetID, (int)Controls.CONTROL_LBLPMPRECIPTATION,
 					_forecastEachDay[_actualDay].PM.dataExists ? _forecastEachDay[_actualDay].PM.precipitation 
-					+ " mm" : _naString);		
+					+ " " + _milimeterString : _naString);		
 				image = (GUIImage)GetControl((int)Controls.CONTROL_IMGPMCURRENTWEATHERICON);
 				image.SetFileName(_forecastEachDay[_actualDay].PM.dataExists ? 
 					ParseWeatherIcon(_forecastEachDay[_actualDay].PM.type, false) : _naIcon);		
@@ -309,7 +309,7 @@ namespace yrWeather
 					+ LocalizeWindDirection(_forecastEachDay[_actualDay].Evening.windDir) : _naString);
 				GUIControl.SetControlLabel(GetID, (int)Controls.CONTROL_LBLEVENINGPRECIPTATION,
 					_forecastEachDay[_actualDay].Evening.dataExists ? _forecastEachDay[_actualDay].Evening.precipitation 
-					+ " mm" : _naString);		
+					+ " " + _milimeterString : _naString);		
 				image = (GUIImage)GetControl((int)Controls.CONTROL_IMGEVENINGCURRENTWEATHERICON);
 				image.SetFileName(_forecastEachDay[_actualDay].Evening.dataExists ? 
 					ParseWeatherIcon(_forecastEachDay[_actualDay].Evening.type, true) : _naIcon);		
