@@ -497,8 +497,8 @@ namespace yrWeather
 						
 						dataTemp.dataExists = true;
 
-						// Period values outside 0 to 3 are dropped, but line 470 still records
-						// their day.
+						// Period values outside 0 to 3 are dropped, but the day check above still
+						// records their day.
 						switch (Int32.Parse(time.Attributes.GetNamedItem("period").Value))
 						{
 							case 0:
