@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Xml;
@@ -102,7 +103,7 @@ namespace yrWeather
 		/// <summary>
 		/// One entry per calendar day, in feed order. _actualDay indexes into this list.
 		/// </summary>
-		System.Collections.Generic.List<Forecast> _forecastEachDay = new System.Collections.Generic.List<Forecast>();
+		List<Forecast> _forecastEachDay = new List<Forecast>();
 
 		#endregion
 
